@@ -54,9 +54,8 @@ namespace AppServerClient
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // A return value of 1 is treated as a failed login. A connection failure inside
-            // ProgramLogin returns 0, so it is not caught here, and the caller's retry then hits
-            // the same broken channel.
+            // A return value of 1 is treated as a failed login; a connection failure inside
+            // ProgramLogin returns 1 too.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -65,9 +64,9 @@ namespace AppServerClient
         #region IAppServer Members
 
         /// <summary>
-        /// Retries once after a reconnect on CommunicationException or TimeoutException. A second
-        /// failure escapes as a raw WCF exception, not as a COMException, because it is thrown from
-        /// inside a catch block.
+        /// Retries once after a reconnect on CommunicationException. A second failure escapes as a
+        /// raw WCF exception, not as a COMException, because it is thrown from inside a catch block.
+        /// A timeout reconnects but does not send the delta again: the server may have applied it.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -85,11 +84,10 @@ namespace AppServerClient
                 object lObj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (lObj == null) ? DBNull.Value : lObj;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException Ex)
             {
                 InicializaServer();
-                object lObj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (lObj == null) ? DBNull.Value : lObj;
+                throw new System.Runtime.InteropServices.COMException(Ex.GetType().FullName + Message);
             }
             catch (Exception Ex) { throw new System.Runtime.InteropServices.COMException(Ex.GetType().FullName + Ex.Message); }
         }
@@ -237,6 +235,8 @@ namespace AppServerClient
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
         #endregion
@@ -259,8 +259,8 @@ namespace AppServerClient
                 return siRetorno;
             }
             catch (System.ServiceModel.FaultException Ex) { throw new System.Runtime.InteropServices.COMException(Ex.Message); }
-            catch (System.ServiceModel.CommunicationException Ex) { p_data_out = 0; p_txtError = Ex.Message; return 0; }
-            catch (System.TimeoutException Ex) { p_data_out = 0; p_txtError = Ex.Message; return 0; }
+            catch (System.ServiceModel.CommunicationException Ex) { p_data_out = 0; p_txtError = Ex.Message; return 1; }
+            catch (System.TimeoutException Ex) { p_data_out = 0; p_txtError = Ex.Message; return 1; }
             catch (Exception Ex) { throw new System.Runtime.InteropServices.COMException(Ex.Message); }
         }
 
@@ -358,8 +358,8 @@ namespace AppServerClient
         }
 
         /// <summary>
-        /// The only IKProd call that retries after a reconnect. The SQL runs again on the new
-        /// session, so a statement that had already run before the failure may run twice.
+        /// The only IKProd call that retries after a reconnect, on connection failures. A timeout
+        /// reconnects but does not send the statement again: the server may have run it.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out String pStError)
         {
@@ -381,13 +381,9 @@ namespace AppServerClient
                 pDataOUT = pDataOUT2;
                 return siRetorno;
             }
-            catch (System.TimeoutException) {
+            catch (System.TimeoutException Ex) {
                 InicializaServer();
-                object[] pData = (object[])pDataIN;
-                object[] pDataOUT2;
-                int siRetorno = com.EjecutarSQL(pData, out pDataOUT2, out pStError);
-                pDataOUT = pDataOUT2;
-                return siRetorno;
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex) { throw new System.Runtime.InteropServices.COMException(Ex.GetType().FullName + "  " + Ex.Message); }
         }

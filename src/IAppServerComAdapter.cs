@@ -15,7 +15,7 @@ namespace AppServerClient
     {
         void Set_Appserver(String valueA, String valueB);
         /// <summary>
-        /// Returns the service's status code. 1 means failure to InicializaServer, and 0 is
+        /// Returns the service's status code. 1 means failure to InicializaServer, and it is also
         /// returned when the connection fails.
         /// </summary>
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);

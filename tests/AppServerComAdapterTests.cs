@@ -127,8 +127,15 @@ namespace AppServerClient.Tests
             int recsOut;
             object parameters = DBNull.Value, ownerData = null;
             Assert.Equal(new byte[] { 65 }, adapter.AS_GetRecords("Clientes", 5, out recsOut, 0, "A", ref parameters, ref ownerData));
+            // Under Mono a call on a dropped session ends in a TimeoutException, after which the
+            // server may have run a write: it reconnects and logs in again, but is not sent again.
             RestartServer();
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => adapter.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
             Assert.Equal(1, adapter.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            RestartServer();
+            int errorCount;
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => adapter.AS_ApplyUpdates("Clientes", new byte[] { 1 }, -1, out errorCount, ref ownerData)).Message);
+            Assert.Equal(DBNull.Value, adapter.AS_ApplyUpdates("Clientes", new byte[] { 1 }, -1, out errorCount, ref ownerData));
             RestartServer();
             COMException ex = Assert.Throws<COMException>(() => adapter.Generic(new object[] { "x" }, out dataOut));
             Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
@@ -154,7 +161,7 @@ namespace AppServerClient.Tests
             Assert.Contains("NullReferenceException", ex.Message);
             Login("ana", out dataOut, out error);
             RestartServer();
-            Assert.Equal(0, Login("ana", out dataOut, out error));
+            Assert.Equal(1, Login("ana", out dataOut, out error));
             Assert.Equal(0, dataOut);
             Assert.NotEmpty(error);
         }
