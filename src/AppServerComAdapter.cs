@@ -30,8 +30,8 @@ namespace AppServerClient
         object g_data_in;
         object g_data_out;
         String g_Txterror;
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_port;
 
         #region Interfase IKProd
 
@@ -53,7 +53,7 @@ namespace AppServerClient
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A return value of 1 is treated as a failed login; a connection failure inside
             // ProgramLogin returns 1 too.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -228,16 +228,16 @@ namespace AppServerClient
 
         #region Set_Appserver
         /// <summary>
-        /// valueA and valueB are stored before the channel is built, so a later reconnect reuses
+        /// The host and port are stored before the channel is built, so a later reconnect reuses
         /// the same endpoint values.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String host, String port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(host, port).Channel;
         }
         #endregion
 

@@ -13,7 +13,7 @@ namespace AppServerClient
     [Guid("CE533D1A-B1BA-4868-AFC6-5760F05CEE9D")]
     public interface IAppServerComAdapter
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
         /// <summary>
         /// Returns the service's status code. 1 means failure to InicializaServer, and it is also
         /// returned when the connection fails.
