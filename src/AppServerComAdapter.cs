@@ -114,7 +114,7 @@ namespace AppServerClient
             object[] lParams;
             // Any value that is not an array, including a single scalar, is sent as a one-element
             // array.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 lParams = (object[])Params;
             else
             {
@@ -335,8 +335,7 @@ namespace AppServerClient
             try
             {
                 object[] pData = (object[])pDataIN;
-                int siRetorno = com.GenerarRMT(pData);
-                return siRetorno;
+                return com.GenerarRMT(pData);
             }
             catch (System.ServiceModel.FaultException Ex) { throw new System.Runtime.InteropServices.COMException(Ex.Message); }
             catch (System.ServiceModel.CommunicationException Ex) { throw new COMException(Ex.GetType().FullName + "  " + Message); }
